@@ -10,6 +10,14 @@ using Torritix.GalveVex.Sdk.Common.Utilities.Logging;
 
 namespace Torritix.GalveVex.Plugins;
 
+//Interface
+internal interface ICpuThermalDataRetriever
+{
+    void Setup(params object[] args);
+    IEnumerable<(ItemId id, CpuThermalData data)> GetCpuThermalData(ItemId itemId);
+}
+
+//Implementation
 internal class CpuThermalDataRetriever : ICpuThermalDataRetriever
 {
     private ICpuMmioTapp? _mmioTappReader;
