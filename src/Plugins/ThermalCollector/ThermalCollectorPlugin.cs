@@ -14,7 +14,7 @@ using Torritix.GalveVex.Sdk.Exceptions;
 
 namespace Torritix.GalveVex.Plugins;
 
-[DtpPlugin("{a6771514-d090-4278-860e-7f10da5f5cb8}", Name, Description)]
+[DtpPlugin(Id, Name, Description)]
 [PluginRequires(Id = "{e61d6670-ae2c-4219-b2e8-d7aca45a8efe}", Version = "1.0.0.0")]
 public class ThermalCollectorPlugin : BaseCollectorPlugin
 {
