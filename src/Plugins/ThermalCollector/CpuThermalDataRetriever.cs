@@ -26,19 +26,19 @@ internal class CpuThermalDataRetriever : ICpuThermalDataRetriever
     private IIntelIpfClient? _ipfClient;
     private IDtpLog          _log = null!;
 
-    private (ItemId, IProcessorAffinity[])[] _staticCpuList = null!;
+    private (ItemId id, IProcessorAffinity[] socket)[] _staticCpuList = null!;
 
     public void Setup(params object[] args)
     {
         _log = (IDtpLog)args[1];
-        ICommonPlatformServices tapp = (ICommonPlatformServices)args[0];
-        _mmioTappReader = tapp.GetTapp<ICpuMmioTapp>();
+        ICommonPlatformServices cps = (ICommonPlatformServices)args[0];
+        _mmioTappReader = cps.GetTapp<ICpuMmioTapp>();
         if (_mmioTappReader is null)
         {
             _log.Error("failed to obtain MMIO reader");
         }
 
-        _msrTappReader = tapp.GetTapp<IMsrTapp>();
+        _msrTappReader = cps.GetTapp<IMsrTapp>();
         if (_msrTappReader is null)
         {
             _log.Error("failed to obtain MSR reader");
@@ -46,7 +46,7 @@ internal class CpuThermalDataRetriever : ICpuThermalDataRetriever
 
         try
         {
-            _ipfClient = tapp.GetIntelIpfClient();
+            _ipfClient = cps.GetIntelIpfClient();
             string domain = "Platform.SOC.Thermal";
             Dictionary<string, IpfPropertyType> ipfProperties = _ipfClient.GetProperties(domain);
 
@@ -55,13 +55,13 @@ internal class CpuThermalDataRetriever : ICpuThermalDataRetriever
                 throw new Exception("PackageTemp is not supported");
             }
 
-            List<string> retVal = new() { $"data items supported at domain '{domain}':" };
+            List<string> lines = new() { $"data items supported at domain '{domain}':" };
             foreach ((string propName, IpfPropertyType propType) in ipfProperties)
             {
-                retVal.Add($"  {propName}: {propType}");
+                lines.Add($"  {propName}: {propType}");
             }
 
-            _log.Trace(string.Join(Environment.NewLine, retVal));
+            _log.Trace(string.Join(Environment.NewLine, lines));
         }
         catch (Exception e)
         {
@@ -78,15 +78,15 @@ internal class CpuThermalDataRetriever : ICpuThermalDataRetriever
     public IEnumerable<(ItemId id, CpuThermalData data)> GetCpuThermalData(ItemId itemId)
     {
         (ItemId id, IProcessorAffinity[] socket, CpuThermalData msg)[] cpuListData =
-            _staticCpuList.Where(x => itemId.IsAll || x.Item1 == itemId)
-                          .Select(cpu => (cpu.Item1, cpu.Item2, new CpuThermalData()))
+            _staticCpuList.Where(x => itemId.IsAll || x.id == itemId)
+                          .Select(cpu => (cpu.id, cpu.socket, new CpuThermalData()))
                           .ToArray();
 
         int? packageTemperature = _ipfClient?.GetValue<int>("Platform.SOC.Thermal.PackageTemp", true, _log);
         if (packageTemperature.HasValue && _staticCpuList.Any())
         {
             // PackageTemp is not reported on a per CPU basis, so always apply the value to the first one
-            CpuThermalData? firstCpuData = cpuListData.FirstOrDefault(x => x.id == _staticCpuList[0].Item1).msg;
+            CpuThermalData? firstCpuData = cpuListData.FirstOrDefault(x => x.id == _staticCpuList[0].id).msg;
             if (firstCpuData is not null)
             {
                 firstCpuData.PackageTemperatureInCelsius = (packageTemperature - 2732) / 10;
@@ -116,8 +116,8 @@ internal class CpuThermalDataRetriever : ICpuThermalDataRetriever
                     msg.MaximumJunctionTemperatureInCelsius = tjmax = GetValue(() => _mmioTappReader.TemperatureTarget.MaxTemperature);
                     msg.IACoreTemperatureInCelsius          = (int?)GetValue(() => _mmioTappReader.PrimaryPlane0Temperature);
 
-                    int? DigitalTemp = GetValue(() => _mmioTappReader.ThermalStatusGT.Temperature);
-                    msg.GTCoreTemperatureInCelsius = tjmax - DigitalTemp;
+                    int? digitalTemp = GetValue(() => _mmioTappReader.ThermalStatusGT.Temperature);
+                    msg.GTCoreTemperatureInCelsius = tjmax - digitalTemp;
                 }
 
                 if (_msrTappReader is not null)
@@ -138,8 +138,8 @@ internal class CpuThermalDataRetriever : ICpuThermalDataRetriever
                                    {
                                        if (_msrTappReader is not null)
                                        {
-                                           int? DigitalTemp = GetValue(() => _msrTappReader.ThermalStatus.Temperature);
-                                           coreMsg.CoreTemperatureInCelsius = tjmax - DigitalTemp;
+                                           int? digitalTemp = GetValue(() => _msrTappReader.ThermalStatus.Temperature);
+                                           coreMsg.CoreTemperatureInCelsius = tjmax - digitalTemp;
                                        }
                                    });
 

@@ -32,17 +32,17 @@ public class ThermalCollectorPlugin : BaseCollectorPlugin
 
     public override void OnStart()
     {
-        ICommonPlatformServices? tapp = PluginManager
-                                       .FindPluginsByType<ICommonPlatformServices>(PluginResolution.LatestVersion)
-                                       .FirstOrDefault();
-        if (tapp is null)
+        ICommonPlatformServices? cps = PluginManager
+                                      .FindPluginsByType<ICommonPlatformServices>(PluginResolution.LatestVersion)
+                                      .FirstOrDefault();
+        if (cps is null)
         {
             throw new UnavailablePluginDependencyException($"{nameof(ICommonPlatformServices)} is not ready - the CPS cannot be resolved.");
         }
 
-        _thermalInfoRetriever = new ThermalInfoRetriever(_log, tapp);
-        _usttInfoRetriever = new UserSelectableThermalTableDataRetriever (_log, tapp);
-        _cpuThermalRetriever.Setup(tapp, _log);
+        _thermalInfoRetriever = new ThermalInfoRetriever(_log, cps);
+        _usttInfoRetriever = new UserSelectableThermalTableDataRetriever (_log, cps);
+        _cpuThermalRetriever.Setup(cps, _log);
     }
 
     [CollectionMethod]
@@ -83,7 +83,7 @@ public class ThermalCollectorPlugin : BaseCollectorPlugin
 
     [CollectionMethod]
     private List<CollectionDatatypeItem<UserSelectableThermalTablesInfo>> CollectUSTTInfo(
-        ItemId p, CancellationToken cancellationToken)
+        ItemId itemId, CancellationToken cancellationToken)
     {
         return _usttInfoRetriever.GetCurrentThermalMode();
     }
