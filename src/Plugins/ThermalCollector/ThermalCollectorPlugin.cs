@@ -41,7 +41,7 @@ public class ThermalCollectorPlugin : BaseCollectorPlugin
         }
 
         _thermalInfoRetriever = new ThermalInfoRetriever(_log, cps);
-        _usttInfoRetriever = new UserSelectableThermalTableDataRetriever (_log, cps);
+        _usttInfoRetriever = new UserSelectableThermalTableDataRetriever(_log, cps);
         _cpuThermalRetriever.Setup(cps, _log);
     }
 
@@ -66,7 +66,7 @@ public class ThermalCollectorPlugin : BaseCollectorPlugin
     [CollectionMethod]
     private List<CollectionDatatypeItem<ThermalStaticInfo>> CollectThermalStaticInfo(ItemId itemId, CancellationToken cancellationToken)
     {
-          IEnumerable<CollectionDatatypeItem<ThermalStaticInfo>> thermalInfoList = _thermalInfoRetriever?.GetAllThermalStaticInfo() ?? Enumerable.Empty<CollectionDatatypeItem<ThermalStaticInfo>>();
+        IEnumerable<CollectionDatatypeItem<ThermalStaticInfo>> thermalInfoList = _thermalInfoRetriever?.GetAllThermalStaticInfo() ?? Enumerable.Empty<CollectionDatatypeItem<ThermalStaticInfo>>();
 
         if (itemId.IsAll)
         {
