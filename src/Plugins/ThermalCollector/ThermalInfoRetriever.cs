@@ -49,9 +49,7 @@ public class ThermalInfoRetriever : DebugExProperty, IThermalInfoRetriever
 			return null;
 		}
 
-
-		return thermal?.Name
-		              .Trim();
+		return thermal.Name.Trim();
 	}
 
 	private ThermalLocation GetLocation(int index)
@@ -77,7 +75,6 @@ public class ThermalInfoRetriever : DebugExProperty, IThermalInfoRetriever
 			return null;
 		}
 
-
 		return thermal.GetCurrentTemperatureReading();
 	}
 
@@ -99,8 +96,7 @@ public class ThermalInfoRetriever : DebugExProperty, IThermalInfoRetriever
 				                                                               Location    = location,
 			                                                               };
 
-			                                             var reading = GetCurrentTemperatureReading(index);
-			                                             thermalInfo.TemperatureInCelsius = reading?.CurrentTemp;
+			                                             thermalInfo.TemperatureInCelsius = GetCurrentTemperatureReading(index)?.CurrentTemp;
 
 			                                             return new CollectionDatatypeItem<ThermalInfo>(
 				                                             thermalInfo,
